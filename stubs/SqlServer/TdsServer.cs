@@ -29,7 +29,7 @@ namespace SqlServer
 			this.db.Open();
 			using(SqliteCommand cmd = this.db.CreateCommand())
 			{
-				cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(TdsServer).Assembly.Location), "northwind.sql"));
+				cmd.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "northwind.sql"));
 				cmd.ExecuteNonQuery();
 			}
 			this.listener = new TcpListener(IPAddress.Loopback, port);

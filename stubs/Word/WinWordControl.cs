@@ -3,7 +3,6 @@
 namespace WinWordControl
 {
 	using System;
-	using System.Collections;
 	using System.Drawing;
 	using System.Reflection;
 	using System.Windows.Forms;
@@ -57,9 +56,9 @@ namespace WinWordControl
 		private void CloseDocuments()
 		{
 			object missing = Missing.Value;
-			foreach(Word.Document doc in new ArrayList(this.application.Documents))
+			while(this.application.Documents.Count > 0)
 			{
-				doc.Close(ref missing, ref missing, ref missing);
+				this.application.ActiveDocument.Close(ref missing, ref missing, ref missing);
 			}
 		}
 

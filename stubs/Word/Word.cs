@@ -289,6 +289,8 @@ namespace Word
 					starts.Add(new Bookmark(this.doc, a));
 				}
 			}
+			// Word lists bookmarks by name.
+			starts.Sort(new BookmarkNameComparer());
 			return starts;
 		}
 
@@ -335,6 +337,14 @@ namespace Word
 		}
 	}
 
+	internal class BookmarkNameComparer : IComparer
+	{
+		public int Compare(object x, object y)
+		{
+			return string.CompareOrdinal(((Bookmark)x).Name, ((Bookmark)y).Name);
+		}
+	}
+
 	public class Bookmark
 	{
 		private Document doc;
@@ -354,12 +364,17 @@ namespace Word
 		public void Delete()
 		{
 			string id = this.start.GetAttribute("id", Document.AML);
-			foreach(XmlElement a in new ArrayList(this.doc.WordML.GetElementsByTagName("annotation", Document.AML)))
+			ArrayList pair = new ArrayList();
+			foreach(XmlElement a in this.doc.WordML.GetElementsByTagName("annotation", Document.AML))
 			{
 				if(a.GetAttribute("id", Document.AML) == id)
 				{
-					a.ParentNode.RemoveChild(a);
+					pair.Add(a);
 				}
+			}
+			foreach(XmlElement a in pair)
+			{
+				a.ParentNode.RemoveChild(a);
 			}
 		}
 	}
