@@ -98,7 +98,8 @@ namespace SqlServer
 							WriteDone(w, 0xFD, 0, 0);
 							break;
 						case 0x01:
-							this.Run(w, Encoding.Unicode.GetString(message, SkipHeaders(message), message.Length - SkipHeaders(message)), new List<SqliteParameter>(), false);
+							int start = SkipHeaders(message);
+							this.Run(w, Encoding.Unicode.GetString(message, start, message.Length - start), new List<SqliteParameter>(), false);
 							break;
 						case 0x03:
 							this.RunRpc(w, message);
