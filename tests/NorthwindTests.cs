@@ -57,12 +57,18 @@ namespace Tests
 			Assert.Equal(new[] { "Company", "CustOrdersOrders" }, new[] { set.Tables[0].TableName, set.Tables[1].TableName });
 			Assert.Equal("Meadow Lane Foods", set.Tables[0].Rows[0]["Name"]);
 			Assert.Equal(2, set.Tables[1].Rows.Count);
+
+			// A second set after a new query takes the new table, beside the same company.
+			northwind.CustOrderHist("ACORN");
+			set = northwind.GetSet();
+			Assert.Equal(new[] { "Company", "CustOrderHist" }, new[] { set.Tables[0].TableName, set.Tables[1].TableName });
 		}
 
 		[Fact]
 		public void GetDataStructureNamesEachFieldByTableAndColumn()
 		{
 			Northwind northwind = Fixtures.Northwind();
+			Assert.Equal(Environment.NewLine, northwind.GetDataStructure());
 			northwind.Company(new CompanyStructure());
 			northwind.CustOrderHist("ACORN");
 
@@ -70,6 +76,7 @@ namespace Tests
 
 			Assert.Equal("CompanyName\tCompanySlogan\tCompanyAddress\tCompanyCity\tCompanyPhone\tCompanyFax\tCompanyEmail\tCompanyContactName\tCompanyIssueDate\tCustOrderHistProductName\tCustOrderHistTotal", lines[0]);
 			Assert.Equal(" " + string.Concat(System.Linq.Enumerable.Repeat("\t ", 10)), lines[1]);
+			Assert.Equal(2, northwind.GetSet().Tables.Count);
 		}
 
 		[Fact]
@@ -80,6 +87,18 @@ namespace Tests
 
 			northwind.ConnectionString = "Data Source=127.0.0.1,1;User ID=northwind;Password=northwind;Connect Timeout=2";
 			Assert.Throws<SqlException>(() => northwind.Invoices());
+
+			// A query that fails on the server closes its connection all the same.
+			SqlServer.TdsServer server = new SqlServer.TdsServer(0);
+			server.Start();
+			northwind.ConnectionString = "Data Source=127.0.0.1," + server.Port + ";User ID=northwind;Password=northwind;Pooling=false";
+			using (SqlConnection cnn = new SqlConnection(northwind.ConnectionString))
+			{
+				cnn.Open();
+				new SqlCommand("DROP VIEW Invoices", cnn).ExecuteNonQuery();
+			}
+			Assert.Throws<SqlException>(() => northwind.Invoices());
+			Assert.Equal(ConnectionState.Closed, Fixtures.Get<SqlConnection>(northwind, "cnn").State);
 		}
 	}
 }

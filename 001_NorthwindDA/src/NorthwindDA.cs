@@ -68,14 +68,13 @@ namespace NorthwindDA
       dsData = new DataSet("Northwind");
       if( null != dtCompany)
       {
-        // A DataTable can belong to only one DataSet. Calling GetSet twice without fetching new
-        // tables in between adds tables that already belong to the previous set, which ADO.NET
-        // rejects with an exception.
-        dsData.Tables.Add(dtCompany);
+        // A DataTable can belong to only one DataSet, and the company table outlives each set, so
+        // every set gets copies of the tables.
+        dsData.Tables.Add(dtCompany.Copy());
       }
       if( null != dtData)
       {
-        dsData.Tables.Add(dtData);
+        dsData.Tables.Add(dtData.Copy());
       }
       return dsData;
     }
@@ -87,10 +86,9 @@ namespace NorthwindDA
     /// </summary>
     public string GetDataStructure()
     {
-      // If GetSet was never called, the data set is built here from whatever tables exist at this
-      // point. Later calls reuse it even if Company or a query has since replaced those tables.
-      if (dsData == null)
-        dsData = GetSet();
+      // The data set is built anew from the tables that exist at this point, so the header follows
+      // the latest Company and query.
+      dsData = GetSet();
 
       string DataStructure = String.Empty;
       string empty = String.Empty;
@@ -133,10 +131,14 @@ namespace NorthwindDA
       // Every query overwrites the shared result table, so GetSet sees only the most recent query,
       // never two of them.
       dtData = new DataTable("TenMostExpensiveProducts");
-      da.Fill(dtData);
-      // Close runs only when Fill succeeds. If the procedure throws, the connection stays open
-      // until the next OpenConnection replaces the field.
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
 
@@ -160,8 +162,14 @@ namespace NorthwindDA
       SqlDataAdapter da = new SqlDataAdapter();
       da.SelectCommand = cmd;
       dtData = new DataTable("EmployeeSalesByCountry");
-      da.Fill(dtData);
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
 
@@ -185,8 +193,14 @@ namespace NorthwindDA
       SqlDataAdapter da = new SqlDataAdapter();
       da.SelectCommand = cmd;
       dtData = new DataTable("SalesByYear");
-      da.Fill(dtData);
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
 
@@ -206,8 +220,14 @@ namespace NorthwindDA
       SqlDataAdapter da = new SqlDataAdapter();
       da.SelectCommand = cmd;
       dtData = new DataTable("CustOrdersDetail");
-      da.Fill(dtData);
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
 
@@ -227,8 +247,14 @@ namespace NorthwindDA
       SqlDataAdapter da = new SqlDataAdapter();
       da.SelectCommand = cmd;
       dtData = new DataTable("CustOrdersOrders");
-      da.Fill(dtData);
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
     
@@ -248,9 +274,14 @@ namespace NorthwindDA
       SqlDataAdapter da = new SqlDataAdapter();
       da.SelectCommand = cmd;
       dtData = new DataTable("CustOrderHist");
-      da.Fill(dtData);
-
-      CloseConnection();
+      try
+      {
+        da.Fill(dtData);
+      }
+      finally
+      {
+        CloseConnection();
+      }
       return dtData;
     }
 
@@ -274,9 +305,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("SalesByCategory");
-        da.Fill(dtData);
-
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
 
@@ -326,8 +362,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("AlphabeticalListOfProducts");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable CategorySalesFor1997()
@@ -341,8 +383,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("CategorySalesFor1997");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable CurrentProductList()
@@ -356,8 +404,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("CurrentProductList");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable CustomerAndSuppliersByCity()
@@ -371,8 +425,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("CustomerAndSuppliersByCity");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable Invoices()
@@ -386,8 +446,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("Invoices");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable OrderDetailsExtended()
@@ -401,8 +467,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("OrderDetailsExtended");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable Orders_Qry()
@@ -416,8 +488,14 @@ namespace NorthwindDA
         SqlDataAdapter da = new SqlDataAdapter();
         da.SelectCommand = cmd;
         dtData = new DataTable("Orders_Qry");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
       public DataTable GetOrder(int OrderID)
@@ -438,8 +516,14 @@ namespace NorthwindDA
         // This table is named "Order", so in the mail-merge header its columns appear as
         // "OrderOrderID" and similar.
         dtData = new DataTable("Order");
-        da.Fill(dtData);
-        CloseConnection();
+        try
+        {
+          da.Fill(dtData);
+        }
+        finally
+        {
+          CloseConnection();
+        }
         return dtData;
       }
     }
