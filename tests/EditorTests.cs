@@ -58,16 +58,28 @@ namespace Tests
 		public void LoadsSavesInTheChosenFormatAndCloses()
 		{
 			string template = TemplateCopy(".xml");
-			Open(null);
+			DataSet set = new DataSet();
+			set.Tables.Add("CustOrdersDetail");
+			Open(set);
 			AnswerFileDialog(template);
 			Click(editor, "btnLoad");
 			Assert.Equal(template, Get<StatusBar>(editor, "sbMain").Text);
-			Assert.Equal(new[] { "CustOrdersDetailWMLRepeat1" }, Items(editor, "listBookmarks"));
+			// A loaded template's repeat bookmark keeps its number; the next one takes a new number.
+			Click(editor, "btnInsertBookmark");
+			Assert.Equal(new[] { "CustOrdersDetailWMLRepeat1", "CustOrdersDetailWMLRepeat2" }, Items(editor, "listBookmarks"));
 
 			Get<RadioButton>(editor, "rbDoc").Checked = true;
 			Click(editor, "btnSave");
 			string doc = Path.ChangeExtension(template, ".doc");
 			Assert.Equal(doc, Get<StatusBar>(editor, "sbMain").Text);
+			Assert.Contains("CustOrdersDetailWMLRepeat1", File.ReadAllText(doc));
+
+			// A new document is saved under a name of its own, never over the loaded template.
+			Click(editor, "btnNew");
+			Assert.Empty(Items(editor, "listBookmarks"));
+			Click(editor, "btnSave");
+			File.Delete(Get<StatusBar>(editor, "sbMain").Text);
+			Assert.NotEqual(doc, Get<StatusBar>(editor, "sbMain").Text);
 			Assert.Contains("CustOrdersDetailWMLRepeat1", File.ReadAllText(doc));
 
 			Click(editor, "btnClose");

@@ -860,12 +860,18 @@ namespace WordDataSetTemplateEditor
 					// The counter is incremented and stored before the bookmark is added, so if
 					// Bookmarks.Add throws, that number is skipped next time rather than reused.
 					nBookmarkIndex++;
+					// A loaded or reopened document may already hold bookmarks of this table, so
+					// the counter skips the numbers that the document uses.
+					while(this.wordCtl.Application.ActiveDocument.Bookmarks.Exists(strTableName + "WMLRepeat" + nBookmarkIndex.ToString()))
+					{
+						nBookmarkIndex++;
+					}
 					this.htTablesBookmarksIndexes[strTableName] = nBookmarkIndex;
 					Word.Range range = this.wordCtl.Application.Selection.Range;
 					object r = (object)range;
 					// Bookmark names take the form table name + "WMLRepeat" + counter, e.g. the
 					// second bookmark inserted for table "Orders" is "Orders" + "WMLRepeat" + "2".
-					// The counter is kept per table in memory, not read back from the document.
+					// The counter is kept per table in memory.
 					this.wordCtl.Application.ActiveDocument.Bookmarks.Add(strTableName + "WMLRepeat" + nBookmarkIndex.ToString(), ref r);
 
 					this.LoadBookmarks();
@@ -1030,10 +1036,12 @@ namespace WordDataSetTemplateEditor
 		private void btnNew_Click(object sender, System.EventArgs e)
 		{
 			// An empty path is passed to LoadDocument to start a blank document. The template file
-			// name and bookmark counters are left as they were, so the next Save may target the
-			// earlier file.
+			// name is forgotten, so the next Save names the new document itself; the bookmark
+			// counters are left as they were.
 			this.wordCtl.LoadDocument(string.Empty);	
 			this.sbMain.Text = string.Empty;
+			this.templateFileName = null;
+			this.LoadBookmarks();
 		}
 
 	}

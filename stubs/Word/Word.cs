@@ -311,6 +311,18 @@ namespace Word
 			throw new Exception("The requested member of the collection does not exist.");
 		}
 
+		public bool Exists(string Name)
+		{
+			foreach(Bookmark b in this.Starts())
+			{
+				if(b.Name == Name)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>Puts the bookmark's start and end around the range's paragraph.</summary>
 		public Bookmark Add(string Name, ref object Range)
 		{
