@@ -264,8 +264,10 @@ namespace Test
 				else
 				{
 					// Appending ".xml" makes Process.Start open the file with whichever program
-					// handles .xml files.
-					string lcFile = System.IO.Path.GetTempFileName() + ".xml";
+					// handles .xml files; the empty temp file takes that name, so none is left.
+					string lcFile = System.IO.Path.GetTempFileName();
+					File.Move(lcFile, lcFile + ".xml");
+					lcFile = lcFile + ".xml";
 					filler.WordMLDocument.Save(lcFile);
 					Process.Start(lcFile);
 				}
@@ -297,7 +299,9 @@ namespace Test
 			string lcDOCFileName;
 			lcDOCFileName = Application.StartupPath + "\\Templates\\Order.doc";
 			string lcTempName;
-			lcTempName = System.IO.Path.GetTempFileName() + ".doc";
+			lcTempName = System.IO.Path.GetTempFileName();
+			File.Move(lcTempName, lcTempName + ".doc");
+			lcTempName = lcTempName + ".doc";
 			// The filler is given a copy, so Templates\Order.doc is never passed to it; true
 			// overwrites any existing file.
 			File.Copy(lcDOCFileName, lcTempName, true);

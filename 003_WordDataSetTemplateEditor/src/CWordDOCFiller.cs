@@ -49,7 +49,9 @@ namespace WordDataSetTemplateEditor
 			}
 			object o = Missing.Value;
 			object fileName = this.strFileName;
-			object xmlFileName = Path.GetTempFileName() + ".xml";
+			string tempName = Path.GetTempFileName();
+			File.Move(tempName, tempName + ".xml");
+			object xmlFileName = tempName + ".xml";
 			try
 			{
 				Word.Application app = new Word.Application();
@@ -73,6 +75,7 @@ namespace WordDataSetTemplateEditor
 				doc = app.Documents.Open(ref xmlFileName, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o);
 				format = Word.WdSaveFormat.wdFormatDocument;
 				doc.SaveAs(ref fileName, ref format, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o, ref o);
+				File.Delete((string)xmlFileName);
 				app.Visible = true;
 			}
 			catch(Exception e)
