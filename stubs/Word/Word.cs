@@ -301,26 +301,29 @@ namespace Word
 
 		public Bookmark Item(ref object Index)
 		{
-			foreach(Bookmark b in this.Starts())
+			Bookmark b = this.Find((string)Index);
+			if(b == null)
 			{
-				if(b.Name == (string)Index)
-				{
-					return b;
-				}
+				throw new Exception("The requested member of the collection does not exist.");
 			}
-			throw new Exception("The requested member of the collection does not exist.");
+			return b;
 		}
 
 		public bool Exists(string Name)
 		{
+			return this.Find(Name) != null;
+		}
+
+		private Bookmark Find(string name)
+		{
 			foreach(Bookmark b in this.Starts())
 			{
-				if(b.Name == Name)
+				if(b.Name == name)
 				{
-					return true;
+					return b;
 				}
 			}
-			return false;
+			return null;
 		}
 
 		/// <summary>Puts the bookmark's start and end around the range's paragraph.</summary>
