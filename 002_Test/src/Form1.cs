@@ -161,21 +161,21 @@ namespace Test
 		}
 		private void ReadCompany()
 		{
-			CompanyStructure poInkElement;
-			poInkElement = new CompanyStructure();
-			poInkElement.Name = ConfigurationSettings.AppSettings["Name"];
-			poInkElement.Slogan = ConfigurationSettings.AppSettings["Slogan"];
-			poInkElement.Address = ConfigurationSettings.AppSettings["Address"];
-			poInkElement.City = ConfigurationSettings.AppSettings["City"];
-			poInkElement.Phone = ConfigurationSettings.AppSettings["Phone"];
-			poInkElement.Fax = ConfigurationSettings.AppSettings["Fax"];
-			poInkElement.Email = ConfigurationSettings.AppSettings["Email"];
-			poInkElement.ContactName = ConfigurationSettings.AppSettings["ContactName"];
+			CompanyStructure oCompany;
+			oCompany = new CompanyStructure();
+			oCompany.Name = ConfigurationSettings.AppSettings["Name"];
+			oCompany.Slogan = ConfigurationSettings.AppSettings["Slogan"];
+			oCompany.Address = ConfigurationSettings.AppSettings["Address"];
+			oCompany.City = ConfigurationSettings.AppSettings["City"];
+			oCompany.Phone = ConfigurationSettings.AppSettings["Phone"];
+			oCompany.Fax = ConfigurationSettings.AppSettings["Fax"];
+			oCompany.Email = ConfigurationSettings.AppSettings["Email"];
+			oCompany.ContactName = ConfigurationSettings.AppSettings["ContactName"];
 			// Parsed with the current culture; a missing or malformed IssueDate throws here and
 			// stops the form from loading.
-			poInkElement.IssueDate = DateTime.Parse(ConfigurationSettings.AppSettings["IssueDate"]);
+			oCompany.IssueDate = DateTime.Parse(ConfigurationSettings.AppSettings["IssueDate"]);
 
-			this.dtCompany = this.oNorthwind.Company(poInkElement);
+			this.dtCompany = this.oNorthwind.Company(oCompany);
 		}
 		private void ReadOrder()
 		{
