@@ -850,7 +850,7 @@ namespace WordDataSetTemplateEditor
 					// The stored value is boxed, so it is parsed back through ToString. A table
 					// missing from the hashtable starts at 0, and the first bookmark for it gets
 					// number 1.
-					object index = (object)this.htTablesBookmarksIndexes[strTableName];
+					object index = this.htTablesBookmarksIndexes[strTableName];
 					int nBookmarkIndex = 0;
 					if(index != null)
 					{
@@ -867,8 +867,7 @@ namespace WordDataSetTemplateEditor
 						nBookmarkIndex++;
 					}
 					this.htTablesBookmarksIndexes[strTableName] = nBookmarkIndex;
-					Word.Range range = this.wordCtl.Application.Selection.Range;
-					object r = (object)range;
+					object r = this.wordCtl.Application.Selection.Range;
 					// Bookmark names take the form table name + "WMLRepeat" + counter, e.g. the
 					// second bookmark inserted for table "Orders" is "Orders" + "WMLRepeat" + "2".
 					// The counter is kept per table in memory.
@@ -912,8 +911,8 @@ namespace WordDataSetTemplateEditor
 							this.templateFileName = this.templateFileName.Substring(0, this.templateFileName.LastIndexOf(".xml"))+".doc";
 						}
 					}
-					object format = (object)f;
-					object fileName = (object)this.templateFileName;
+					object format = f;
+					object fileName = this.templateFileName;
 
 					try
 					{
